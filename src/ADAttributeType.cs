@@ -1,11 +1,7 @@
 using System.DirectoryServices;
 using System.Web.Security;
-using Sitecore.Data;
 using Sitecore.Diagnostics;
-using Sitecore.Reflection;
 using Sitecore.Security.Accounts;
-using Sitecore.Web;
-using Sitecore.Xml;
 using System;
 
 namespace LightLDAP

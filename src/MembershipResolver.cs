@@ -507,7 +507,7 @@ namespace LightLDAP
 
                     if (resultCollection != null)
                     {
-                        foreach (System.DirectoryServices.SearchResult sr in resultCollection)
+                        foreach (ISearchResult sr in resultCollection)
                         {
                             var dnParser2 = DNParser.Parse(sr.Path);
 

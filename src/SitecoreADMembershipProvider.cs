@@ -24,6 +24,7 @@ namespace LightLDAP
   using System.Security.Permissions;
   using System.Security.Principal;
   using System.Web.Security;
+  using DirectoryEntry = System.DirectoryServices.DirectoryEntry;
 
   /// <summary>
   /// Membership provider for the corporate directory that wraps an inner AD provider and applies a
@@ -790,6 +791,7 @@ namespace LightLDAP
         // objects; any other searcher skips it without an error.
         if (searcher is DefaultSearcher)
         {
+          searcher.SearchRoot = this.settings.Root;
           searcher.Filter = "(&(objectCategory=person)(objectClass=user)({0}={1}))".FormatWith(this.settings.AttributeMapUsername, EscapeHelper.EscapeCharacters(username));
           var result = searcher.FindOne();
           if ((result != null) && (result.GetDirectoryEntry().InnerObject is DirectoryEntry))

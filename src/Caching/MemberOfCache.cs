@@ -1,7 +1,6 @@
 using LightLDAP.Data;
 
 using Sitecore.Caching;
-using Sitecore.Data.Items;
 using Sitecore.Diagnostics;
 
 using System.Collections.Generic;

@@ -31,5 +31,7 @@ namespace LightLDAP.Configurations
     public static string FindSizeLimitKey = "LDAP.FindSizeLimit";
     public static string MaxValueRangeKey = "LDAP.MaxValueRange";
     public static string EnableSortingKey = "LDAP.EnableSorting";
+    public static string DebugKey = "LDAP.Debug";
+    public static string IndirectMembershipKey = "LDAP.IndirectMembership";
   }
 }

@@ -41,7 +41,7 @@ namespace LightLDAP.Configurations
 
     public static readonly string UserAccountControl = "userAccountControl";
 
-    public static readonly string UserAccountControlComputed = "msDSUserAccountControlComputed";
+    public static readonly string UserAccountControlComputed = "msDS-User-Account-Control-Computed";
 
     public static readonly string USNChanged = "usnchanged";
 

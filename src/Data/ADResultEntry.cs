@@ -1,5 +1,4 @@
 using LightLDAP.Configurations;
-using LightLDAP.Extensions;
 using LightLDAP.Helpers;
 using LightLDAP.Utility;
 using Sitecore.Diagnostics;

@@ -6,13 +6,13 @@ using Sitecore.StringExtensions;
 
 namespace LightLDAP.Helpers
 {
-  public class DataHelper
+  public static class DataHelper
   {
     /// <summary>
     /// Returns the first value, or null for a missing or empty attribute when no exception is
     /// requested.
     /// </summary>
-    public static object GetPropertyValue(ISearchResult res, string propertyName, bool riseExceptionIfNull)
+    public static object GetPropertyValue(this ISearchResult res, string propertyName, bool riseExceptionIfNull)
     {
       IResultPropertyValueCollection collection = GetCollection(res, propertyName, riseExceptionIfNull);
       return (collection != null && collection.Count != 0) ? collection[0] : null;
@@ -38,7 +38,7 @@ namespace LightLDAP.Helpers
       return null;
     }
 
-    public static object[] GetValues(ISearchResult res, string propertyName)
+    public static object[] GetValues(this ISearchResult res, string propertyName)
     {
       IResultPropertyValueCollection collection = GetCollection(res, propertyName, true);
       if (collection != null)
@@ -52,7 +52,7 @@ namespace LightLDAP.Helpers
       return new object[0];
     }
 
-    public static string[] GetStrings(ISearchResult res, string propertyName)
+    public static string[] GetStrings(this ISearchResult res, string propertyName)
     {
       IResultPropertyValueCollection collection = GetCollection(res, propertyName, true);
       if (collection != null)
@@ -65,47 +65,47 @@ namespace LightLDAP.Helpers
       return new string[0];
     }
 
-    public static string GetString(ISearchResult res, string propertyName, bool riseExceptionIfNull)
+    public static string GetString(this ISearchResult res, string propertyName, bool riseExceptionIfNull)
     {
       return (string)GetPropertyValue(res, propertyName, riseExceptionIfNull);
     }
 
-    public static string GetString(ISearchResult res, string propertyName)
+    public static string GetString(this ISearchResult res, string propertyName)
     {
       return GetString(res, propertyName, true);
     }
 
-    public static DateTime GetDateTimeUtc(ISearchResult res, string propertyName)
+    public static DateTime GetDateTimeUtc(this ISearchResult res, string propertyName)
     {
       // The attribute holds a Windows file time; a missing value reads as 0, giving 1601-01-01
       // UTC.
       return DateTime.FromFileTimeUtc(GetLong(res, propertyName));
     }
 
-    public static DateTime GetDateTime(ISearchResult res, string propertyName)
+    public static DateTime GetDateTime(this ISearchResult res, string propertyName)
     {
       object value = GetPropertyValue(res, propertyName);
       return (DateTime)value;
     }
 
-    public static DateTime GetDateTimeLong(ISearchResult res, string propertyName, bool riseExceptionIfNull)
+    public static DateTime GetDateTimeLong(this ISearchResult res, string propertyName, bool riseExceptionIfNull)
     {
       long date = GetLong(res, propertyName, riseExceptionIfNull);
-      // Zero maps to DateTime.MinValue; any other value is read as .NET ticks, not as a file time.
-      return date == 0 ? DateTime.MinValue : new DateTime(date);
+      // Zero maps to DateTime.MinValue; any other value is read as a Windows file time, in UTC.
+      return date == 0 ? DateTime.MinValue : DateTime.FromFileTimeUtc(date);
     }
 
-    public static DateTime GetDateTimeLong(ISearchResult res, string propertyName)
+    public static DateTime GetDateTimeLong(this ISearchResult res, string propertyName)
     {
       return GetDateTimeLong(res, propertyName, true);
     }
 
-    public static bool GetBool(ISearchResult res, string propertyName)
+    public static bool GetBool(this ISearchResult res, string propertyName)
     {
       return (bool)GetPropertyValue(res, propertyName);
     }
 
-    public static int GetInt(ISearchResult res, string propertyName)
+    public static int GetInt(this ISearchResult res, string propertyName)
     {
       return (int)GetPropertyValue(res, propertyName);
     }
@@ -122,7 +122,7 @@ namespace LightLDAP.Helpers
       return value == null ? 0 : (long)value;
     }
 
-    public static object GetPropertyValue(ISearchResult res, string propertyName)
+    public static object GetPropertyValue(this ISearchResult res, string propertyName)
     {
       return GetPropertyValue(res, propertyName, true);
     }
@@ -147,7 +147,7 @@ namespace LightLDAP.Helpers
       return collection == null ? null : collection[0];
     }
 
-    public static int GetInt(IDirectoryEntry directoryEntry, string propertyName)
+    public static int GetInt(this IDirectoryEntry directoryEntry, string propertyName)
     {
       return (int)GetValue(directoryEntry, propertyName);
     }

@@ -159,14 +159,14 @@ namespace LightLDAP.Utility
                 // "member;range=3000-*". That is why this name is tried before the exact requested
                 // range; a non-empty match means nothing is left to fetch.
                 var endRange = "{0};range={1}-*".FormatWith(attribute, start);
-                values = DataHelper.GetValues(searchResult, endRange);
+                values = DataHelper.GetValues(new ActiveDirectory.SearchResult(searchResult), endRange);
                 if (values.Length > 0)
                 {
                     output.AddRange(values);
                     return output;
                 }
 
-                values = DataHelper.GetValues(searchResult, range);
+                values = DataHelper.GetValues(new ActiveDirectory.SearchResult(searchResult), range);
                 output.AddRange(values);
 
                 // Both bounds move by the same step, so end - start stays MaxValueRange - 1. For
@@ -241,7 +241,7 @@ namespace LightLDAP.Utility
                 return null;
             }
 
-            return result.GetString(ObjectAttribute.SAMAccountName);
+            return new ActiveDirectory.SearchResult(result).GetString(ObjectAttribute.SAMAccountName);
         }
     }
 }

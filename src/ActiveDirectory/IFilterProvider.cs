@@ -1,0 +1,9 @@
+namespace LightLDAP.ActiveDirectory
+{
+  public interface IFilterProvider
+  {
+    string CustomFilter { get; }
+
+    string ApplyTo(string request);
+  }
+}

@@ -1,0 +1,7 @@
+namespace LightLDAP
+{
+  public interface ISettingsPropertyValueFactory
+  {
+    ADSettingsPropertyValue GetSettingsPropertyValue(ADSettingsProperty property);
+  }
+}
