@@ -70,7 +70,7 @@ namespace System.DirectoryServices
       foreach (LdapAttribute attribute in entry.getAttributeSet())
       {
         var syntax = Syntax(connection, attribute.getBaseName());
-        values[attribute.Name] = attribute.ByteValueArray.Select(v => Convert((byte[])(Array)v, syntax)).ToArray();
+        values[attribute.Name] = attribute.ByteValueArray.Select(v => Convert(Bytes(v), syntax)).ToArray();
       }
 
       return values;
@@ -82,10 +82,20 @@ namespace System.DirectoryServices
       foreach (var value in values)
       {
         var text = value is bool ? ((bool)value ? "TRUE" : "FALSE") : System.Convert.ToString(value, CultureInfo.InvariantCulture);
-        attribute.addValue((sbyte[])(Array)(value as byte[] ?? Encoding.UTF8.GetBytes(text)));
+        var bytes = value as byte[] ?? Encoding.UTF8.GetBytes(text);
+        var signed = new sbyte[bytes.Length];
+        Buffer.BlockCopy(bytes, 0, signed, 0, bytes.Length);
+        attribute.addValue(signed);
       }
 
       return attribute;
+    }
+
+    internal static byte[] Bytes(sbyte[] value)
+    {
+      var bytes = new byte[value.Length];
+      Buffer.BlockCopy(value, 0, bytes, 0, value.Length);
+      return bytes;
     }
 
     private static object Convert(byte[] value, string syntax)
@@ -123,10 +133,10 @@ namespace System.DirectoryServices
         {
           schema = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
           var subschema = connection.Read(string.Empty, new[] { "subschemaSubentry" }).getAttribute("subschemaSubentry");
-          var types = connection.Read(Encoding.UTF8.GetString((byte[])(Array)subschema.ByteValue), new[] { "attributeTypes" });
+          var types = connection.Read(Encoding.UTF8.GetString(Bytes(subschema.ByteValue)), new[] { "attributeTypes" });
           foreach (var type in types.getAttribute("attributeTypes").ByteValueArray)
           {
-            var match = Regex.Match(Encoding.UTF8.GetString((byte[])(Array)type), "NAME '([^']+)'.* SYNTAX '([^']+)'");
+            var match = Regex.Match(Encoding.UTF8.GetString(Bytes(type)), "NAME '([^']+)'.* SYNTAX '([^']+)'");
             schema[match.Groups[1].Value] = match.Groups[2].Value;
           }
 

@@ -261,7 +261,7 @@ namespace System.DirectoryServices.Protocols
       this.Attributes = new SearchResultAttributeCollection();
       foreach (LdapAttribute attribute in entry.getAttributeSet())
       {
-        this.Attributes.Add(new DirectoryAttribute(attribute.Name, attribute.ByteValueArray.Select(v => (byte[])(Array)v).ToArray()));
+        this.Attributes.Add(new DirectoryAttribute(attribute.Name, attribute.ByteValueArray.Select(Ldap.Bytes).ToArray()));
       }
     }
 
