@@ -12,6 +12,8 @@ namespace System.DirectoryServices
 
   internal static class Ldap
   {
+    private static readonly Dictionary<string, Stack<LdapConnection>> Idle = new Dictionary<string, Stack<LdapConnection>>();
+
     private static readonly Dictionary<string, Dictionary<string, string>> Schemas = new Dictionary<string, Dictionary<string, string>>();
 
     /// <summary>
@@ -28,23 +30,56 @@ namespace System.DirectoryServices
       return new[] { match.Groups[1].Value, match.Groups[2].Value };
     }
 
-    internal static void Open(LdapConnection connection, string server, string user, string password)
+    /// <summary>
+    /// An idle connection to the server, or a new one. Connections are reused and never closed: closing
+    /// one aborts its reader thread, which brings Mono down outside the first AppDomain.
+    /// </summary>
+    internal static LdapConnection Take(string server)
     {
+      lock (Idle)
+      {
+        Stack<LdapConnection> idle;
+        if (Idle.TryGetValue(server, out idle) && idle.Count > 0)
+        {
+          return idle.Pop();
+        }
+      }
+
       var parts = server.Split(':');
+      var connection = new LdapConnection();
+      GC.SuppressFinalize(connection);
       connection.Connect(parts[0], parts.Length > 1 ? int.Parse(parts[1]) : 389);
-      connection.Bind(3, user ?? string.Empty, password ?? string.Empty);
+      return connection;
+    }
+
+    internal static void Return(string server, LdapConnection connection)
+    {
+      lock (Idle)
+      {
+        Stack<LdapConnection> idle;
+        if (!Idle.TryGetValue(server, out idle))
+        {
+          Idle[server] = idle = new Stack<LdapConnection>();
+        }
+
+        if (connection.Connected)
+        {
+          idle.Push(connection);
+        }
+      }
     }
 
     /// <summary>
-    /// Runs an operation on a new connection bound as the user; directory errors become COMExceptions
-    /// with the codes ADSI gives them.
+    /// Runs an operation on a connection bound as the user; directory errors become COMExceptions with
+    /// the codes ADSI gives them.
     /// </summary>
     internal static T Run<T>(string server, string user, string password, Func<LdapConnection, T> operation)
     {
-      var connection = new LdapConnection();
+      LdapConnection connection = null;
       try
       {
-        Open(connection, server, user, password);
+        connection = Take(server);
+        connection.Bind(3, user ?? string.Empty, password ?? string.Empty);
         return operation(connection);
       }
       catch (LdapException e)
@@ -54,9 +89,9 @@ namespace System.DirectoryServices
       }
       finally
       {
-        if (connection.Connected)
+        if (connection != null)
         {
-          connection.Disconnect();
+          Return(server, connection);
         }
       }
     }

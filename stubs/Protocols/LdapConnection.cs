@@ -119,7 +119,7 @@ namespace System.DirectoryServices.Protocols
 
   public class LdapConnection : IDisposable
   {
-    private readonly Novell.Directory.Ldap.LdapConnection connection = new Novell.Directory.Ldap.LdapConnection();
+    private Novell.Directory.Ldap.LdapConnection connection;
 
     private readonly string server;
 
@@ -144,14 +144,8 @@ namespace System.DirectoryServices.Protocols
       var user = string.IsNullOrEmpty(newCredential.Domain) ? newCredential.UserName : newCredential.Domain + "\\" + newCredential.UserName;
       try
       {
-        if (this.connection.Connected)
-        {
-          this.connection.Bind(3, user, newCredential.Password);
-        }
-        else
-        {
-          Ldap.Open(this.connection, this.server, user, newCredential.Password);
-        }
+        this.connection = this.connection ?? Ldap.Take(this.server);
+        this.connection.Bind(3, user, newCredential.Password);
       }
       catch (Novell.Directory.Ldap.LdapException e)
       {
@@ -208,11 +202,15 @@ namespace System.DirectoryServices.Protocols
       this.connection.Abandon(((SearchAsyncResult)asyncResult).Queue);
     }
 
+    /// <summary>
+    /// Hands the connection back to the stand-in's idle connections.
+    /// </summary>
     public void Dispose()
     {
-      if (this.connection.Connected)
+      if (this.connection != null)
       {
-        this.connection.Disconnect();
+        Ldap.Return(this.server, this.connection);
+        this.connection = null;
       }
     }
 
