@@ -294,7 +294,7 @@ namespace LightLDAP
       this.ValidateSearchParameters(pageIndex, pageSize);
 
       // Same escaping rule as the e-mail search: escape unless a holder explicitly switches it
-      // off. With escaping on, a "*" in the pattern is matched literally, not as a wildcard.
+      // off. With escaping on, a "*" in the pattern stays a wildcard; parentheses are escaped.
       var escBitHolder = Switcher<EscapeBitHolder, EscapeBitHolder>.CurrentValue;
       var filter = "({0}={1})".FormatWith(this.settings.AttributeMapUsername, (escBitHolder == null) || escBitHolder.EscapeBit ? EscapeHelper.EscapeCharacters(usernameToMatch, false) : usernameToMatch);
       // A lone "*" lists all users and so takes the general size limit; any other pattern counts
