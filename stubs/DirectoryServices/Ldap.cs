@@ -5,6 +5,7 @@ namespace System.DirectoryServices
   using System.Collections.Generic;
   using System.Globalization;
   using System.Linq;
+  using System.Reflection;
   using System.Runtime.InteropServices;
   using System.Text;
   using System.Text.RegularExpressions;
@@ -31,8 +32,9 @@ namespace System.DirectoryServices
     }
 
     /// <summary>
-    /// An idle connection to the server, or a new one. Connections are reused and never closed: closing
-    /// one aborts its reader thread, which brings Mono down outside the first AppDomain.
+    /// An idle connection to the server, or a new one. Connections are reused and never closed, not even
+    /// by their finalizers: closing one aborts its reader thread, which brings Mono down outside the first
+    /// AppDomain, and at exit it writes to a stream already gone.
     /// </summary>
     internal static LdapConnection Take(string server)
     {
@@ -49,6 +51,7 @@ namespace System.DirectoryServices
       var connection = new LdapConnection();
       GC.SuppressFinalize(connection);
       connection.Connect(parts[0], parts.Length > 1 ? int.Parse(parts[1]) : 389);
+      GC.SuppressFinalize(typeof(LdapConnection).GetField("conn", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(connection));
       return connection;
     }
 
