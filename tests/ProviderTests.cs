@@ -50,6 +50,10 @@ namespace LightLDAP.Tests
       Assert.Equal(created.ToLocalTime(), carol.CreationDate);
       Assert.InRange(carol.LastPasswordChangedDate, created.AddMinutes(-1), DateTime.UtcNow);
       Assert.Equal("carol@corp.test", this.provider.GetUser(carol.ProviderUserKey, false).UserName);
+
+      int total;
+      var found = this.provider.FindUsersByName("carol@corp.test", 0, 1, out total).Cast<MembershipUser>().Single();
+      Assert.Equal(new object[] { false, false, carol.CreationDate, carol.LastPasswordChangedDate }, new object[] { found.IsApproved, found.IsLockedOut, found.CreationDate, found.LastPasswordChangedDate });
     }
 
     [Fact]
@@ -98,9 +102,11 @@ namespace LightLDAP.Tests
         this.provider.ValidateUser(user.UserName, "wrong");
       }
 
-      var locked = this.provider.GetUser(user.UserName, false);
-      Assert.True(locked.IsLockedOut);
-      Assert.InRange(locked.LastLockoutDate, DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow.AddMinutes(1));
+      int total;
+      var found = this.provider.FindUsersByName(user.UserName, 0, 1, out total).Cast<MembershipUser>().Single();
+      Assert.True(found.IsLockedOut);
+      Assert.InRange(found.LastLockoutDate, DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow.AddMinutes(1));
+      Assert.True(this.provider.GetUser(user.UserName, false).IsLockedOut);
       Assert.True(this.provider.UnlockUser(user.UserName));
       Assert.False(this.provider.GetUser(user.UserName, false).IsLockedOut);
       Assert.True(this.provider.ValidateUser(user.UserName, Directory.Password));

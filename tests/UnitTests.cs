@@ -57,6 +57,7 @@ namespace LightLDAP.Tests
       Assert.Equal(2, list.GetDataLength());
       Assert.Equal(2, changes);
       Assert.Throws<ArgumentException>(() => list.Add(string.Empty));
+      Assert.Throws<ArgumentNullException>(() => list.Add(null));
       Assert.Throws<InvalidOperationException>(() => new UniqueList(new[] { "a", string.Empty }));
     }
 
