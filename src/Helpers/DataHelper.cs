@@ -12,7 +12,7 @@ namespace LightLDAP.Helpers
     /// Returns the first value, or null for a missing or empty attribute when no exception is
     /// requested.
     /// </summary>
-    public static object GetPropertyValue(this ISearchResult res, string propertyName, bool riseExceptionIfNull)
+    public static object GetPropertyValue(ISearchResult res, string propertyName, bool riseExceptionIfNull)
     {
       IResultPropertyValueCollection collection = GetCollection(res, propertyName, riseExceptionIfNull);
       return (collection != null && collection.Count != 0) ? collection[0] : null;
@@ -38,7 +38,7 @@ namespace LightLDAP.Helpers
       return null;
     }
 
-    public static object[] GetValues(this ISearchResult res, string propertyName)
+    public static object[] GetValues(ISearchResult res, string propertyName)
     {
       IResultPropertyValueCollection collection = GetCollection(res, propertyName, true);
       if (collection != null)

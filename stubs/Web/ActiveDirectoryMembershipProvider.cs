@@ -28,6 +28,7 @@ namespace System.Web.Security
 
   public class ActiveDirectoryMembershipProvider : MembershipProvider
   {
+    // The outer provider reads and sets the fields from here to usernameIsUPN by reflection.
     private DirectoryInformation directoryInfo;
 
     private bool initialized;
@@ -204,7 +205,7 @@ namespace System.Web.Security
 
     public override string GetUserNameByEmail(string email)
     {
-      var user = this.ToUser(this.Search("(" + this.emailAttribute + "=" + Escape(email) + ")"));
+      var user = string.IsNullOrEmpty(email) ? null : this.ToUser(this.Search("(" + this.emailAttribute + "=" + Escape(email) + ")"));
       return user == null ? null : user.UserName;
     }
 
@@ -284,10 +285,15 @@ namespace System.Web.Security
 
     public override string ResetPassword(string username, string answer)
     {
-      var user = this.EnablePasswordReset ? this.Find(username) : null;
+      if (!this.EnablePasswordReset)
+      {
+        throw new NotSupportedException("Password reset is not enabled (enablePasswordReset).");
+      }
+
+      var user = this.Find(username);
       if (user == null)
       {
-        throw new NotSupportedException("Password reset is not enabled or the user is not found.");
+        throw new ProviderException("The user was not found.");
       }
 
       if (this.RequiresQuestionAndAnswer && (this.answerAttribute == null || answer != (string)user.GetDirectoryEntry().Properties[this.answerAttribute].Value))
@@ -442,7 +448,7 @@ namespace System.Web.Security
   {
     internal readonly string server;
 
-    internal int directoryType;
+    internal int directoryType = 0;
 
     internal TimeSpan adLockoutDuration;
 
