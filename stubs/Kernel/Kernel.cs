@@ -42,11 +42,9 @@ namespace Sitecore
       {
         case "1":
         case "true":
-        case "yes":
           return true;
         case "0":
         case "false":
-        case "no":
           return false;
         default:
           return defaultValue;
