@@ -78,7 +78,7 @@ namespace System.DirectoryServices.Protocols
 
     public string Type { get; private set; }
 
-    public bool IsCritical { get; set; }
+    public bool IsCritical { get; private set; }
   }
 
   public class DirectoryNotificationControl : DirectoryControl
@@ -106,11 +106,11 @@ namespace System.DirectoryServices.Protocols
       this.Controls = new List<DirectoryControl>();
     }
 
-    public string DistinguishedName { get; set; }
+    public string DistinguishedName { get; private set; }
 
-    public string Filter { get; set; }
+    public string Filter { get; private set; }
 
-    public SearchScope Scope { get; set; }
+    public SearchScope Scope { get; private set; }
 
     public string[] Attributes { get; private set; }
 
