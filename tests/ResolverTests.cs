@@ -3,6 +3,7 @@ namespace LightLDAP.Tests
   using System;
   using System.Collections.Specialized;
   using System.Configuration.Provider;
+  using System.Linq;
   using System.Runtime.InteropServices;
   using Xunit;
 
@@ -36,9 +37,9 @@ namespace LightLDAP.Tests
     [Fact]
     public void GetRoleMembersListsAndNarrowsMembers()
     {
-      Assert.Equal(new[] { "alice", "erikson" }, this.resolver.GetRoleMembers("Staff"));
+      Assert.Equal(new[] { "alice", "erikson" }, this.resolver.GetRoleMembers("Staff").OrderBy(s => s));
       Assert.Equal(new[] { "erikson" }, this.resolver.GetRoleMembers("Staff", "*son"));
-      Assert.Equal(new[] { "alice", "erikson" }, this.resolver.Source.GetMembers("Staff"));
+      Assert.Equal(new[] { "alice", "erikson" }, this.resolver.Source.GetMembers("Staff").OrderBy(s => s));
       Assert.Throws<ProviderException>(() => this.resolver.GetRoleMembers("NoSuchGroup"));
     }
 
