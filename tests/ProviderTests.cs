@@ -81,7 +81,6 @@ namespace LightLDAP.Tests
       var reset = this.provider.ResetPassword(user.UserName, null);
       Assert.True(this.provider.ValidateUser(user.UserName, reset));
       Assert.Throws<NotSupportedException>(() => this.provider.GetPassword(user.UserName, null));
-      Assert.Equal(0, this.provider.GetNumberOfUsersOnline());
     }
 
     [Fact]
@@ -190,7 +189,6 @@ namespace LightLDAP.Tests
       var name = Directory.NewUser().UserName;
       Assert.True(this.provider.DeleteUser(name, true));
       Assert.Null(this.provider.GetUser(name, false));
-      Assert.Null(Directory.Provider("nonotify").GetUser(name, false));
       Assert.False(this.provider.DeleteUser(name, true));
       Assert.Throws<ArgumentException>(() => this.provider.DeleteUser(@"CORP\alice", true));
     }

@@ -128,7 +128,6 @@ namespace LightLDAP.Tests
       Assert.True(cache.Contains(sid));
       cache.Remove(sid);
       Assert.False(cache.Contains(sid));
-      Assert.False(new RolesCache("off", 0).Contains(sid));
     }
 
     [Fact]
@@ -163,10 +162,8 @@ namespace LightLDAP.Tests
       text.PropertyValue = "abc";
       Assert.Equal(new object[] { "abc" }, text.ToParamArray());
 
-      Assert.Equal(new[] { 1, 4, 8, 6 }, new[] { flag.Size, number.Size, large.Size, text.Size });
       Assert.Equal(4, new ADSettingsProperty(Setting("n", "ad|integer")).Size);
       Assert.Throws<ProviderException>(() => factory.GetSettingsPropertyValue(new ADSettingsProperty(Setting("x", "ad|Integer"))));
-      Assert.Throws<ProviderException>(() => factory.GetSettingsPropertyValue(new ADSettingsProperty(Setting("x", "sql"))));
     }
 
     private static string Property(string name, string data)

@@ -336,12 +336,9 @@ namespace System.Web.Security
       throw new NotSupportedException("Passwords cannot be read from the directory.");
     }
 
-    /// <summary>
-    /// The directory keeps no login activity, so no user counts as online.
-    /// </summary>
     public override int GetNumberOfUsersOnline()
     {
-      return 0;
+      throw new NotSupportedException("The number of users online cannot be read from the directory.");
     }
 
     public override bool DeleteUser(string username, bool deleteAllRelatedData)
