@@ -38,9 +38,10 @@ namespace LightLDAP
 
     public override void Initialize(string name, NameValueCollection config)
     {
-      // Built before base initialization, which may remove recognised keys from config; reading
-      // customFilter afterwards could miss it.
+      // Built before base initialization, which rejects keys it does not know, so customFilter is
+      // taken out of config here.
       customFilterProvider = new FilterProvider(config["customFilter"]);
+      config.Remove("customFilter");
       base.Initialize(name, config);
     }
 

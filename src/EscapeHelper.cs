@@ -21,7 +21,7 @@ namespace LightLDAP
         return source;
       }
 
-      var replacement = new Dictionary<string, string> { { "\\\\", "\\\\5c" }, { "\\/", "\\2f" }, { "(", "\\28" }, { ")", "\\29" } };
+      var replacement = new Dictionary<string, string> { { "\\", "\\5c" }, { "\\/", "\\2f" }, { "(", "\\28" }, { ")", "\\29" } };
 
       if (escapeAsterisk)
       {

@@ -304,6 +304,11 @@ namespace LightLDAP
         /// </returns>
         public bool IsUserInRole(string username, string roleName, bool assumeIndirectMembership)
         {
+            return this.IsUserInRole(username, roleName, assumeIndirectMembership, new HashSet<string>(new[] { roleName }, StringComparer.OrdinalIgnoreCase));
+        }
+
+        private bool IsUserInRole(string username, string roleName, bool assumeIndirectMembership, ISet<string> visitedRoles)
+        {
             var results = this.Source.IsInRole(username, roleName);
             if (results.HasValue)
             {
@@ -357,9 +362,10 @@ namespace LightLDAP
             ConditionLog.Debug(SR.GetString(SR.USER_IN_ROLE_INDIRECT));
 
             // This finds groups that list the role's group in their own memberOf, then recurses
-            // into each of them with indirect search still enabled. Each level adds two searches
-            // per nested group, so deep nesting multiplies directory queries. The recursive calls
-            // also read and use the cache, through Source.IsInRole, before searching.
+            // into each of them not yet visited, with indirect search still enabled, so nesting
+            // cycles end. Each level adds two searches per nested group, so deep nesting
+            // multiplies directory queries. The recursive calls also read and use the cache,
+            // through Source.IsInRole, before searching.
             string finalFilter = StringExtensions.FormatWith("(&(objectCategory=group)(memberOf={0}))", EscapeHelper.EscapeCharacters(dnParser.ToString()));
 
             ISearchResultCollection searchResultCollection = null;
@@ -381,7 +387,7 @@ namespace LightLDAP
 
                     // The recursion checks whether the user belongs to a group nested under the
                     // role. A true result at any depth ends the loop at once.
-                    if (!string.IsNullOrEmpty(result) && this.IsUserInRole(username, result, true))
+                    if (!string.IsNullOrEmpty(result) && visitedRoles.Add(result) && this.IsUserInRole(username, result, true, visitedRoles))
                     {
                         return true;
                     }
@@ -540,10 +546,13 @@ namespace LightLDAP
         /// <param name="roleNames">
         ///     Names of the roles.
         /// </param>
+        /// <param name="visitedRoles">
+        ///     Names of the roles already reached; the recursion follows none of them twice.
+        /// </param>
         /// <returns>
         ///     String list of names.
         /// </returns>
-        private IEnumerable<string> GetUserMembership(IEnumerable<string> roleNames)
+        private IEnumerable<string> GetUserMembership(IEnumerable<string> roleNames, ISet<string> visitedRoles)
         {
             var users = new List<string>();
 
@@ -573,9 +582,9 @@ namespace LightLDAP
                     }
 
                     users.AddRange(results);
-                    // Recursion follows memberOf upward through parent groups. Nothing here tracks
-                    // groups already visited, so it relies on the group graph having no cycles.
-                    users.AddRange(this.GetUserMembership(results));
+                    // Recursion follows memberOf upward through parent groups it has not visited
+                    // yet, so nesting cycles end.
+                    users.AddRange(this.GetUserMembership(results.Where(visitedRoles.Add), visitedRoles));
                 }
             }
 
@@ -642,7 +651,7 @@ namespace LightLDAP
                     // The current users list is passed to the recursive call while AddRange
                     // appends its result to that same list. The argument is enumerated during the
                     // append.
-                    users.AddRange(this.GetUserMembership(users));
+                    users.AddRange(this.GetUserMembership(users, new HashSet<string>(users, StringComparer.OrdinalIgnoreCase)));
                 }
             }
 

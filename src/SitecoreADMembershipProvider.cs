@@ -164,7 +164,7 @@ namespace LightLDAP
 
       if (this.settings.UserNameIsUpn && username.IndexOf('\\') != -1)
       {
-        throw new ArgumentException(SR.GetString(SR.GetString(SR.USER_CONTAINS_BACKSLASH), username));
+        throw new ArgumentException(SR.GetString(SR.USER_CONTAINS_BACKSLASH, username));
       }
 
       var userEntry = this.GetUserEntryByUserName(username);
@@ -187,7 +187,10 @@ namespace LightLDAP
             return false;
           }
 
-          userParentEntry.Children.Remove(userEntry);
+          using (userParentEntry)
+          {
+            userParentEntry.Children.Remove(userEntry);
+          }
         }
         catch (COMException e)
         {
@@ -518,9 +521,9 @@ namespace LightLDAP
             // member checks it and returns an empty or failed result while it is false.
             this.initialized = true;
           }
-          catch (Exception)
+          catch (Exception ex)
           {
-            // do nothing
+            Sitecore.Diagnostics.Log.Error("The AD membership provider couldn't be initialized: " + ex.Message, ex, this);
           }
 
           // The base provider is still initialized when setup fails, so the provider is registered
@@ -816,8 +819,11 @@ namespace LightLDAP
     {
       // With no global custom filter every name passes. Otherwise the user must be found by a
       // directory search, so a null or empty name fails.
-      return string.IsNullOrEmpty(this.InnerProvider.GetAdSearcher().FilterProvider.CustomFilter)
-             || (!string.IsNullOrEmpty(userName) && (this.GetUserEntryByUserName(userName) != null));
+      using (var searcher = this.InnerProvider.GetAdSearcher())
+      {
+        return string.IsNullOrEmpty(searcher.FilterProvider.CustomFilter)
+               || (!string.IsNullOrEmpty(userName) && (this.GetUserEntryByUserName(userName) != null));
+      }
     }
 
     /// <summary>
@@ -832,8 +838,11 @@ namespace LightLDAP
     private bool ValidateGlobalFilterWithEmail(string email)
     {
       // Same rule as ValidateGlobalFilter, applied to the e-mail attribute.
-      return string.IsNullOrEmpty(this.InnerProvider.GetAdSearcher().FilterProvider.CustomFilter)
-             || (!string.IsNullOrEmpty(email) && (this.GetUserEntryByEmail(email) != null));
+      using (var searcher = this.InnerProvider.GetAdSearcher())
+      {
+        return string.IsNullOrEmpty(searcher.FilterProvider.CustomFilter)
+               || (!string.IsNullOrEmpty(email) && (this.GetUserEntryByEmail(email) != null));
+      }
     }
 
     #endregion
@@ -1104,10 +1113,10 @@ namespace LightLDAP
     /// </returns>
     private bool IsEmailUnique(string username, string email, bool existing)
     {
-      // When existing is false the name part matches any user, so the search looks for the e-mail
-      // on any account.
-      var nameFilter = existing ? username : "*";
-      var filter = "(&(objectCategory=person)(objectClass=user)({0}={1})({2}={3}))".FormatWith(this.settings.AttributeMapUsername, nameFilter, this.settings.AttributeMapEmail, EscapeHelper.EscapeCharacters(email));
+      // When existing is true the user's own account is left out, so the search looks for the
+      // e-mail on any other account; otherwise on any account.
+      var nameFilter = existing ? "(!({0}={1}))".FormatWith(this.settings.AttributeMapUsername, EscapeHelper.EscapeCharacters(username)) : "({0}=*)".FormatWith(this.settings.AttributeMapUsername);
+      var filter = "(&(objectCategory=person)(objectClass=user){0}({1}={2}))".FormatWith(nameFilter, this.settings.AttributeMapEmail, EscapeHelper.EscapeCharacters(email));
 
       var searcher = this.InnerProvider.GetAdSearcher();
       try

@@ -136,6 +136,7 @@ namespace LightLDAP.Tests
 
       Assert.Equal(new[] { "alice@corp.test" }, Names(this.provider.FindUsersByName("ali*", 0, 10, out total)));
       Assert.Empty(this.provider.FindUsersByName("alice@corp.test)(mail=alice@corp.test", 0, 10, out total));
+      Assert.Empty(this.provider.FindUsersByName(@"CORP\alice", 0, 10, out total));
       using (new LightLDAP.Common.EscapeBitSwitcher(false))
       {
         Assert.Equal(new[] { "alice@corp.test" }, Names(this.provider.FindUsersByName("alice@corp.test)(mail=alice@corp.test", 0, 10, out total)));
@@ -181,6 +182,17 @@ namespace LightLDAP.Tests
       Assert.Equal("Please enter a comment here", user.Comment);
       Assert.False(user.IsApproved);
       Assert.False(this.provider.ValidateUser(name, Directory.Password));
+
+      var unique = new SitecoreADMembershipProvider();
+      unique.Initialize("unique", Directory.Config("Administrator@corp.test", "requiresUniqueEmail", "true"));
+      user = unique.GetUser(name, false);
+      user.Email = name;
+      unique.UpdateUser(user);
+      user.Email = name;
+      unique.UpdateUser(user);
+      user.Email = "bob@corp.test";
+      Assert.Throws<ProviderException>(() => unique.UpdateUser(user));
+      Assert.Equal(name, unique.GetUser(name, false).Email);
     }
 
     [Fact]
@@ -202,6 +214,10 @@ namespace LightLDAP.Tests
       Assert.False(filtered.ValidateUser("bob@corp.test", Directory.Password));
       Assert.Null(filtered.GetUser("bob@corp.test", false));
       Assert.Null(filtered.GetUserNameByEmail("bob@corp.test"));
+
+      var inner = new AdMembershipProvider();
+      inner.Initialize("inner", Directory.Config("Administrator@corp.test", "customFilter", "(memberOf=CN=Staff,CN=Users,DC=corp,DC=test)"));
+      Assert.True(inner.ValidateUser("alice@corp.test", Directory.Password));
     }
 
     [Fact]

@@ -9,7 +9,7 @@ namespace LightLDAP.Tests
 
   /// <summary>
   /// MembershipResolver, as a role provider derives from it, against the seeded groups: Staff holds
-  /// alice and erikson and is itself a member of Managers.
+  /// alice and erikson, and Staff and Managers are members of each other.
   /// </summary>
   public class ResolverTests
   {
@@ -31,6 +31,7 @@ namespace LightLDAP.Tests
       Assert.False(this.resolver.IsUserInRole("erikson", "Managers", false));
       Assert.True(this.resolver.IsUserInRole("erikson", "Managers", true));
       Assert.False(this.resolver.IsUserInRole("bob", "Staff"));
+      Assert.False(this.resolver.IsUserInRole("carol", "Managers"));
       Assert.False(this.resolver.IsUserInRole("erikson", "NoSuchGroup"));
     }
 

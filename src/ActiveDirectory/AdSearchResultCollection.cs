@@ -17,12 +17,9 @@ namespace LightLDAP.ActiveDirectory
       this.collection = collection;
     }
 
-    /// <summary>
-    /// Does nothing; the wrapped collection is not disposed here.
-    /// </summary>
     public void Dispose()
     {
-      
+      collection.Dispose();
     }
 
     public void CopyTo(Array array, int index)

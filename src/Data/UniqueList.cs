@@ -19,18 +19,16 @@ namespace LightLDAP.Data
         #region Data Length
         private int dataLength = 0;
         #endregion
-        public UniqueList(IEnumerable<string> collection) : base(collection)
+        public UniqueList(IEnumerable<string> collection) : base(collection.Distinct())
         {
             this.Cacheable = true;
 
-            // The base constructor has already copied the items without checks, so duplicates in
-            // the collection are kept.
             if (collection.Count() > 0)
             {
                 Assert.IsNull(collection.FirstOrDefault(s => string.IsNullOrEmpty(s)), "the list contains null or empty value");
 
                 // The data length is the sum of the string lengths: ["ab","cde"] gives 5.
-                dataLength = collection.Sum(s => s.Length);
+                dataLength = this.Sum(s => s.Length);
             }
         }
 

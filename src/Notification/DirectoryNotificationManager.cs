@@ -71,11 +71,11 @@ namespace LightLDAP.Notification
 
           return directoryConnection;
         }
-        catch (Exception)
+        catch (Exception ex)
         {
           // Every failure returns null, so callers run without notifications rather than fail.
           Log.Warn(
-            "Notification control is not allowed or the server is unavailable.",
+            "Notification control is not allowed or the server is unavailable: " + ex,
             new object());
           return null;
         }
