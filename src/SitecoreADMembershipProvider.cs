@@ -224,7 +224,7 @@ namespace LightLDAP
     /// <returns>
     /// A <see cref="T:System.Web.Security.MembershipUserCollection" /> collection that contains a page of <paramref name="pageSize" /><see cref="T:System.Web.Security.MembershipUser" /> objects beginning at the page specified by <paramref name="pageIndex" />.
     /// </returns>
-    /// <param name="pageIndex">The index of the page of results to return. <paramref name="pageIndex" /> is zero-based.</param><param name="emailToMatch">The e-mail address to search for.</param><param name="pageSize">The size of the page of results to return.</param><param name="totalRecords">The total number of matched users.</param><exception cref="T:System.NotSupportedException">The provider does not support this method. This exception occurs with the <see cref="T:System.Web.Security.SqlMembershipProvider" /> and the <see cref="T:System.Web.Security.AdMembershipProvider" /> providers unless you specify <see langword="true" /> for the <see cref="P:System.Web.Security.AdMembershipProvider.EnableSearchMethods" /> property.</exception><exception cref="T:System.ArgumentException">The <paramref name="pageIndex" /> is greater than or equal to <see cref="F:System.Int32.MaxValue" />.-or-The <paramref name="pageSize" /> is less than 1.-or- <paramref name="pageIndex" /> multiplied by <paramref name="pageSize" /> is greater than <see cref="F:System.Int32.MaxValue" />.</exception>
+    /// <param name="pageIndex">The index of the page of results to return. <paramref name="pageIndex" /> is zero-based.</param><param name="emailToMatch">The e-mail address to search for.</param><param name="pageSize">The size of the page of results to return.</param><param name="totalRecords">The total number of matched users.</param><exception cref="T:System.NotSupportedException">The provider does not support this method. This exception occurs with the <see cref="T:System.Web.Security.SqlMembershipProvider" /> and the <see cref="T:System.Web.Security.ActiveDirectoryMembershipProvider" /> providers unless you specify <see langword="true" /> for the <see cref="P:System.Web.Security.ActiveDirectoryMembershipProvider.EnableSearchMethods" /> property.</exception><exception cref="T:System.ArgumentException">The <paramref name="pageIndex" /> is greater than or equal to <see cref="F:System.Int32.MaxValue" />.-or-The <paramref name="pageSize" /> is less than 1.-or- <paramref name="pageIndex" /> multiplied by <paramref name="pageSize" /> is greater than <see cref="F:System.Int32.MaxValue" />.</exception>
     ///   
     public override MembershipUserCollection FindUsersByEmail(string emailToMatch, int pageIndex, int pageSize, out int totalRecords)
     {
@@ -281,8 +281,8 @@ namespace LightLDAP
     /// <exception cref="T:System.NotSupportedException">
     /// The provider does not support this method. This exception occurs with the <see
     ///    cref="T:System.Web.Security.SqlMembershipProvider" />
-    /// and the <see cref="T:System.Web.Security.AdMembershipProvider" /> providers unless you specify <see langword="true" />
-    /// for the <see cref="P:System.Web.Security.AdMembershipProvider.EnableSearchMethods" /> property.
+    /// and the <see cref="T:System.Web.Security.ActiveDirectoryMembershipProvider" /> providers unless you specify <see langword="true" />
+    /// for the <see cref="P:System.Web.Security.ActiveDirectoryMembershipProvider.EnableSearchMethods" /> property.
     /// </exception>
     public override MembershipUserCollection FindUsersByName(
       string usernameToMatch, int pageIndex, int pageSize, out int totalRecords)
@@ -327,8 +327,8 @@ namespace LightLDAP
     /// <exception cref="T:System.NotSupportedException">
     /// The provider does not support this method. This exception occurs with the <see
     ///    cref="T:System.Web.Security.SqlMembershipProvider" />
-    /// and the <see cref="T:System.Web.Security.AdMembershipProvider" /> providers unless you specify <see langword="true" />
-    /// for the <see cref="P:System.Web.Security.AdMembershipProvider.EnableSearchMethods" /> property.
+    /// and the <see cref="T:System.Web.Security.ActiveDirectoryMembershipProvider" /> providers unless you specify <see langword="true" />
+    /// for the <see cref="P:System.Web.Security.ActiveDirectoryMembershipProvider.EnableSearchMethods" /> property.
     /// </exception>
     public override MembershipUserCollection GetAllUsers(int pageIndex, int pageSize, out int totalRecords)
     {
@@ -481,7 +481,7 @@ namespace LightLDAP
     /// string is greater than 255.
     /// </exception>
     /// <exception cref="T:System.Configuration.Provider.ProviderException">
-    /// The <see cref="T:System.Web.Security.AdMembershipProvider" /> is not configured correctly. - or-The <see cref="T:System.Web.Security.AdMembershipProvider" /> failed to
+    /// The <see cref="T:System.Web.Security.ActiveDirectoryMembershipProvider" /> is not configured correctly. - or-The <see cref="T:System.Web.Security.ActiveDirectoryMembershipProvider" /> failed to
     /// properly initialize.
     /// </exception>
     [ExcludeFromCodeCoverage]
@@ -595,7 +595,7 @@ namespace LightLDAP
     /// </exception>
     /// <exception cref="T:System.ArgumentException">
     /// An e-mail address for the <paramref name="user" /> parameter is null, the e-mail
-    /// length is greater than the value in the <see cref="P:System.Web.Security.AdMembershipProvider.MaxEmailLength" /> property,
+    /// length is greater than the value in the <see cref="P:System.Web.Security.ActiveDirectoryMembershipProvider.MaxEmailLength" /> property,
     /// or the current provider requires a unique e-mail address and the e-mail address
     /// is already in use. -or- A property for the <paramref name="user" /> parameter
     /// is null or is invalid or cannot be verified.
