@@ -13,7 +13,7 @@ namespace LightLDAP
     {
       if (this.PropertyValue is bool)
       {
-        return new object[] { (bool)this.PropertyValue };
+        return new object[] { this.PropertyValue };
       }
       else
       {

@@ -12,7 +12,7 @@ namespace LightLDAP
     {
       if (this.PropertyValue is int)
       {
-        return new object[] { (int)this.PropertyValue };
+        return new object[] { this.PropertyValue };
       }
       else if (this.PropertyValue is string && string.IsNullOrEmpty((string)this.PropertyValue))
       {

@@ -13,7 +13,7 @@ namespace LightLDAP
     {
       if (this.PropertyValue is long)
       {
-        return new object[] { (long)this.PropertyValue };
+        return new object[] { this.PropertyValue };
       }
       else if (this.PropertyValue is string && string.IsNullOrEmpty((string)this.PropertyValue))
       {

@@ -312,9 +312,7 @@ namespace LightLDAP
             var results = this.Source.IsInRole(username, roleName);
             if (results.HasValue)
             {
-                // HasValue was already checked above, so this returns the cached membership value
-                // unchanged.
-                return results.Value && results.HasValue;
+                return results.Value;
             }
 
             string filter = StringExtensions.FormatWith("(&(objectCategory=group)({0}={1}))", ObjectAttribute.SAMAccountName, EscapeHelper.EscapeCharacters(roleName));

@@ -39,7 +39,7 @@ namespace LightLDAP
 
     protected MembershipProviderSettings settings;
 
-    protected LightLDAP.DataSource.PartialDataSource source;
+    protected PartialDataSource source;
 
     #endregion
 
@@ -849,7 +849,7 @@ namespace LightLDAP
 
     #region Methods
 
-    private System.Web.Security.MembershipUserCollection FindUsers(
+    private MembershipUserCollection FindUsers(
       string filter, string sortKey, int pageIndex, int pageSize, out int totalRecords, bool narrowSearch)
     {
       var users = new MembershipUserCollection();
@@ -904,7 +904,7 @@ namespace LightLDAP
               // ones inside the page window are converted into users.
               if ((pageCount >= pageMin) && (pageCount <= pageMax))
               {
-                var user = this.GetMembershipUserFromSearchResult((LightLDAP.ActiveDirectory.ISearchResult)enumerator.Current);
+                var user = this.GetMembershipUserFromSearchResult(enumerator.Current);
                 users.Add(user);
               }
 

@@ -51,7 +51,7 @@ namespace LightLDAP.Data
 
                 // Drops items already in the list and duplicates within the input, so each new
                 // string is counted once.
-                string[] distinctItems = collection.Where(s => !this.Contains(s)).Select(s => s).Distinct().ToArray();
+                string[] distinctItems = collection.Where(s => !this.Contains(s)).Distinct().ToArray();
 
                 if (distinctItems.Count() > 0)
                 {
@@ -78,7 +78,7 @@ namespace LightLDAP.Data
         /// </summary>
         public new int RemoveAll(System.Predicate<string> match)
         {
-            string[] matchedItems = this.Where(s => match.Invoke(s)).Select(s => s).ToArray();
+            string[] matchedItems = this.Where(s => match.Invoke(s)).ToArray();
 
             int result = 0;
 
@@ -136,7 +136,6 @@ namespace LightLDAP.Data
             Assert.IsNull(collection.FirstOrDefault(s => string.IsNullOrEmpty(s)), "the list contains null or empty value");
 
             string[] distinctItems = collection.Where(s => !this.Contains(s))
-                                               .Select(s => s)
                                                .Distinct().ToArray();
 
             if (distinctItems.Count() > 0)

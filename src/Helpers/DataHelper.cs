@@ -162,7 +162,7 @@ namespace LightLDAP.Helpers
       // Names the object in the error when its distinguished name is available.
       if (directoryEntry.Properties["distinguishedName"].Count != 0)
       {
-        throw new ProviderException("ADMembership_Property_not_found_on_object[property={0}, name={1}]".FormatWith(propertyName, (string)directoryEntry.Properties["distinguishedName"].Value)); 
+        throw new ProviderException("ADMembership_Property_not_found_on_object[property={0}, name={1}]".FormatWith(propertyName, directoryEntry.Properties["distinguishedName"].Value)); 
       }
 
       throw new ProviderException("ADMembership_Property_not_found[property={0}]".FormatWith(propertyName));
