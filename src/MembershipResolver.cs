@@ -220,9 +220,7 @@ namespace LightLDAP
             // The primary group must be resolved separately because memberOf, which
             // GetUserMembership reads, does not include it.
             string primaryGroup = this.GetUserPrimaryGroup(username);
-            bool indirectFlag = Settings.IndirectMembership;
-
-            roles = this.GetUserMembership(username, primaryGroup, indirectFlag);
+            roles = this.GetUserMembership(username, primaryGroup, Settings.IndirectMembership);
             this.Source.SetParentsRoles(username, roles);
 
             return roles;

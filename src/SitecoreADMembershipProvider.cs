@@ -742,13 +742,10 @@ namespace LightLDAP
     /// </exception>
     private IDirectoryEntry GetUserEntry(string filter)
     {
-      IDirectoryEntry userEntry;
       using (var searcher = this.InnerProvider.GetAdSearcher())
       {
-        userEntry = searcher.FindOneEntry(this.settings.Root, filter, Settings.DeleteUserScope);
+        return searcher.FindOneEntry(this.settings.Root, filter, Settings.DeleteUserScope);
       }
-
-      return userEntry;
     }
 
     /// <summary>
@@ -858,13 +855,11 @@ namespace LightLDAP
         searcher.SearchRoot = this.settings.Root;
         this.SetProperties(searcher);
 
-        var effFilter = "(&(objectCategory=person)(objectClass=user)" + filter + ")";
-        
         // First item index on the page
         var pageMax = (pageIndex + 1) * pageSize;
         var pageMin = (pageMax - pageSize) + 1;
 
-        searcher.Filter = effFilter;
+        searcher.Filter = "(&(objectCategory=person)(objectClass=user)" + filter + ")";
         if (Settings.EnableSorting)
         {
           searcher.Sort = new SortOption(sortKey, System.DirectoryServices.SortDirection.Ascending);
@@ -1008,7 +1003,6 @@ namespace LightLDAP
 
       int uac;
       DateTime lockoutTime;
-      int uacc;
 
       if (this.settings.DirectoryType == AdDirectoryType.Ad)
       {
@@ -1032,8 +1026,7 @@ namespace LightLDAP
           if (res.Properties.Contains(ObjectAttribute.LockoutTime))
           {
             lockoutTime = res.GetDateTimeUtc(ObjectAttribute.LockoutTime);
-            var nowUtc = DateTime.UtcNow;
-            locked = (nowUtc.Subtract(lockoutTime) <= this.settings.AdLockoutDuration);
+            locked = (DateTime.UtcNow.Subtract(lockoutTime) <= this.settings.AdLockoutDuration);
           }
         }
       }
@@ -1047,8 +1040,7 @@ namespace LightLDAP
           isApproved = !res.GetBool(ObjectAttribute.MsDSUserAccountDisabled);
         }
 
-        uacc = res.GetInt(ObjectAttribute.UserAccountControlComputed);
-        if ((uacc & 0x10) != 0)
+        if ((res.GetInt(ObjectAttribute.UserAccountControlComputed) & 0x10) != 0)
         {
           locked = true;
         }
@@ -1068,8 +1060,7 @@ namespace LightLDAP
       if (this.EnablePasswordReset && !string.IsNullOrEmpty(this.settings.AttributeMapFailedPasswordAnswerLockoutTime) && res.Properties.Contains(this.settings.AttributeMapFailedPasswordAnswerLockoutTime))
       {
         lockoutTime = res.GetDateTimeUtc(this.settings.AttributeMapFailedPasswordAnswerLockoutTime);
-        var nowUtc = DateTime.UtcNow;
-        if (nowUtc.Subtract(lockoutTime) <= new TimeSpan(0, this.settings.PasswordAnswerAttemptLockoutDuration, 0))
+        if (DateTime.UtcNow.Subtract(lockoutTime) <= new TimeSpan(0, this.settings.PasswordAnswerAttemptLockoutDuration, 0))
         {
           if (locked)
           {
@@ -1118,17 +1109,9 @@ namespace LightLDAP
       var nameFilter = existing ? "(!({0}={1}))".FormatWith(this.settings.AttributeMapUsername, EscapeHelper.EscapeCharacters(username)) : "({0}=*)".FormatWith(this.settings.AttributeMapUsername);
       var filter = "(&(objectCategory=person)(objectClass=user){0}({1}={2}))".FormatWith(nameFilter, this.settings.AttributeMapEmail, EscapeHelper.EscapeCharacters(email));
 
-      var searcher = this.InnerProvider.GetAdSearcher();
-      try
+      using (var searcher = this.InnerProvider.GetAdSearcher())
       {
         return searcher.FindOne(this.settings.Root, filter) == null;
-      }
-      finally
-      {
-        if (searcher != null)
-        {
-          searcher.Dispose();
-        }
       }
     }
 
@@ -1244,17 +1227,9 @@ namespace LightLDAP
         {
           var filter = "(&(objectCategory=person)(objectClass=user)({0}={1}))".FormatWith(this.settings.AttributeMapUsername, EscapeHelper.EscapeCharacters(adUser.UserName));
 
-          IDirectorySearcher searcher = this.InnerProvider.GetAdSearcher();
-          try
+          using (var searcher = this.InnerProvider.GetAdSearcher())
           {
             ent = searcher.FindOneEntry(this.settings.Root, filter);
-          }
-          finally
-          {
-            if (searcher != null)
-            {
-              searcher.Dispose();
-            }
           }
 
           if (ent == null)
