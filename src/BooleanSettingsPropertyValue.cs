@@ -42,6 +42,6 @@ namespace LightLDAP
       }
     }
 
-    public override int Size { get { return 1; } }
+    public override int Size { get { return Configurations.Size.BoolSize; } }
   }
 }

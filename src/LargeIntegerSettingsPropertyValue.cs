@@ -25,6 +25,6 @@ namespace LightLDAP
       }
     }
 
-    public override int Size { get { return 8; } }
+    public override int Size { get { return Configurations.Size.LongSize; } }
   }
 }

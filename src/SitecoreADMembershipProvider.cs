@@ -1129,19 +1129,19 @@ namespace LightLDAP
       searcher.PropertiesToLoad.Add(this.settings.AttributeMapUsername);
       searcher.PropertiesToLoad.Add("objectSid");
       searcher.PropertiesToLoad.Add(this.settings.AttributeMapEmail);
-      searcher.PropertiesToLoad.Add("comment");
-      searcher.PropertiesToLoad.Add("whenCreated");
-      searcher.PropertiesToLoad.Add("pwdLastSet");
-      searcher.PropertiesToLoad.Add("msDS-User-Account-Control-Computed");
-      searcher.PropertiesToLoad.Add("lockoutTime");
+      searcher.PropertiesToLoad.Add(ObjectAttribute.Comment);
+      searcher.PropertiesToLoad.Add(ObjectAttribute.WhenCreated);
+      searcher.PropertiesToLoad.Add(ObjectAttribute.PwdLastSet);
+      searcher.PropertiesToLoad.Add(ObjectAttribute.UserAccountControlComputed);
+      searcher.PropertiesToLoad.Add(ObjectAttribute.LockoutTime);
 
       if (this.settings.DirectoryType == AdDirectoryType.Ad)
       {
-        searcher.PropertiesToLoad.Add("userAccountControl");
+        searcher.PropertiesToLoad.Add(ObjectAttribute.UserAccountControl);
       }
       else
       {
-        searcher.PropertiesToLoad.Add("msDS-UserAccountDisabled");
+        searcher.PropertiesToLoad.Add(ObjectAttribute.MsDSUserAccountDisabled);
       }
 
       if (this.EnablePasswordReset)
