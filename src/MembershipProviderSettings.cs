@@ -77,11 +77,11 @@ namespace LightLDAP
             EnableSearchMethods = StringUtil.GetBool(config["enableSearchMethods"], false);
             // The default is 30 when the key is missing.
             PasswordAnswerAttemptLockoutDuration = StringUtil.GetIntValue(config["passwordAnswerAttemptLockoutDuration"], 30, false, 0);
-            Int32 intt = -1;
+            Int32 serverPageTimeLimit = -1;
             // If TryParse fails it writes 0, not -1, so a missing or bad "serverPageTimeLimit"
             // gives 0.
-            Int32.TryParse(config["serverPageTimeLimit"], out intt);
-            ServerPageTimeLimit = intt;
+            Int32.TryParse(config["serverPageTimeLimit"], out serverPageTimeLimit);
+            ServerPageTimeLimit = serverPageTimeLimit;
             ApplicationName = config["applicationName"];
 
             // Initialize generic, non ActiveDirectoryMembershipProvider class related settings

@@ -336,15 +336,15 @@ namespace LightLDAP
             // primaryGroupToken is 513 matches every user whose primaryGroupID is 513.
             filter = StringExtensions.FormatWith("(&(objectCategory=person)({0}={1})(|(primaryGroupID={2})(memberOf={3})))", this.AttributeMapRoleName, EscapeHelper.EscapeCharacters(username), primaryToken, EscapeHelper.EscapeCharacters(dnParser.ToString()));
 
-            ISearchResult searchResult2;
+            ISearchResult userResult;
             using (var searcher = this.GetAdSearcher())
             {
-                searchResult2 = searcher.FindOne(this.Root, filter);
+                userResult = searcher.FindOne(this.Root, filter);
             }
 
-            if (searchResult2 != null)
+            if (userResult != null)
             {
-                ConditionLog.Debug(SR.GetString(SR.USER_IN_ROLE_USER_NOT_FOUND), searchResult2, searchResult);
+                ConditionLog.Debug(SR.GetString(SR.USER_IN_ROLE_USER_FOUND), userResult, searchResult);
                 return true;
             }
 
@@ -374,11 +374,11 @@ namespace LightLDAP
             {
                 foreach (ISearchResult sr in searchResultCollection)
                 {
-                    var dnParser2 = DNParser.Parse(sr.Path);
+                    var nestedDnParser = DNParser.Parse(sr.Path);
                     string result;
                     using (var searcher = this.GetAdSearcher())
                     {
-                        result = searcher.GetSAMAccountNameByDN(this.Root, dnParser2.ToString());
+                        result = searcher.GetSAMAccountNameByDN(this.Root, nestedDnParser.ToString());
                     }
 
                     // The recursion checks whether the user belongs to a group nested under the
@@ -511,12 +511,12 @@ namespace LightLDAP
                     {
                         foreach (ISearchResult sr in resultCollection)
                         {
-                            var dnParser2 = DNParser.Parse(sr.Path);
+                            var nestedDnParser = DNParser.Parse(sr.Path);
 
                             string result;
                             using (var searcher = this.GetAdSearcher())
                             {
-                                result = searcher.GetSAMAccountNameByDN(this.Root, dnParser2.ToString());
+                                result = searcher.GetSAMAccountNameByDN(this.Root, nestedDnParser.ToString());
                             }
 
                             if (!string.IsNullOrEmpty(result))
@@ -708,15 +708,15 @@ namespace LightLDAP
 
                 if (searchResults != null)
                 {
-                    foreach (ISearchResult result2 in searchResults)
+                    foreach (ISearchResult tokenGroup in searchResults)
                     {
-                        int primaryGroupToken = result2.GetInt(ObjectAttribute.PrimaryGroupToken);
+                        int primaryGroupToken = tokenGroup.GetInt(ObjectAttribute.PrimaryGroupToken);
                         // The primary group is the group whose primaryGroupToken equals the user's
                         // primaryGroupID. Only the first match is used, and the result stays null
                         // when none is found.
                         if (primaryGroupID == primaryGroupToken)
                         {
-                            primaryGroup = result2.GetString(ObjectAttribute.SAMAccountName);
+                            primaryGroup = tokenGroup.GetString(ObjectAttribute.SAMAccountName);
 
                             ConditionLog.Debug(SR.GetString(SR.USER_PRIMARY_GROUP_FOUND), primaryGroup, userName);
                             break;

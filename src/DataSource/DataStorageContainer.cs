@@ -13,9 +13,9 @@ namespace LightLDAP.DataSource
     public class DataStorageContainer
     {
         private static readonly object lockObject = new object();
-        private static readonly Hashtable starages = new Hashtable();
+        private static readonly Hashtable storages = new Hashtable();
 
-        public static PartialDataSource GetPartialSource(string path, string user, string password, string attributeMapName, bool userNotification)
+        public static PartialDataSource GetPartialSource(string path, string user, string password, string attributeMapName, bool useNotification)
         {
             Assert.ArgumentNotNullOrEmpty(path, "path");
 
@@ -30,20 +30,20 @@ namespace LightLDAP.DataSource
 
             // Double-checked lookup: a hit is read without the lock, and the check is done again
             // inside the lock before adding.
-            if (starages.Contains(key))
+            if (storages.Contains(key))
             {
-                return starages[key] as PartialDataSource;
+                return storages[key] as PartialDataSource;
             }
             lock (lockObject)
             {
-                if (starages.Contains(key))
+                if (storages.Contains(key))
                 {
-                    return starages[key] as PartialDataSource;
+                    return storages[key] as PartialDataSource;
                 }
 
-                PartialDataSource source = new PartialDataSource(path, user, password, attributeMapName, userNotification);
+                PartialDataSource source = new PartialDataSource(path, user, password, attributeMapName, useNotification);
 
-                starages.Add(key, source);
+                storages.Add(key, source);
 
                 return source;
             }

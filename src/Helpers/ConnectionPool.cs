@@ -15,11 +15,11 @@ namespace LightLDAP.Helpers
       return GetConnection(path, new NetworkCredential(user, password));
     }
 
-    public static LdapConnection GetConnection(string path, NetworkCredential creadential)
+    public static LdapConnection GetConnection(string path, NetworkCredential credential)
     {
       var directory = new LdapDirectoryIdentifier(path);
       // Negotiate authentication, which also allows the signing and sealing set below.
-      var connection = new LdapConnection(directory, creadential, AuthType.Negotiate);
+      var connection = new LdapConnection(directory, credential, AuthType.Negotiate);
       
       connection.SessionOptions.ProtocolVersion = 3;
       // Referrals are not followed, so objects outside this server are not reached.

@@ -39,7 +39,7 @@ namespace LightLDAP.Resources
     public const string USER_CONTAINS_BACKSLASH = "The user name '{0}' must not contain a backslash.";
     public const string USER_IN_ROLE_INDIRECT = "IsUserInRole: searching nested groups.";
     public const string USER_IN_ROLE_NOT_FOUND = "IsUserInRole: role {0} not found.";
-    public const string USER_IN_ROLE_USER_NOT_FOUND = "IsUserInRole: {0} is a member of {1}.";
+    public const string USER_IN_ROLE_USER_FOUND = "IsUserInRole: {0} is a member of {1}.";
     public const string USER_MEMBEROF_FOUND = "GetRolesForUser: memberOf of {0} read.";
     public const string USER_PRIMARY_GROUP_FOUND = "Primary group {0} found for {1}.";
     public const string USER_PRIMARY_GROUP_FOUND_USER = "Primary group: user {0} found.";

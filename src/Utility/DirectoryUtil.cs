@@ -79,15 +79,15 @@ namespace LightLDAP.Utility
         public static DirectoryEntry FindOneEntry([NotNull] DirectoryEntry root, [NotNull] string filter,
                                                   SearchScope scope)
         {
-            var searcher = FindOne(root, filter, new string[0], scope);
-            if (searcher == null)
+            var result = FindOne(root, filter, new string[0], scope);
+            if (result == null)
             {
                 return null;
             }
 
             // Binds a DirectoryEntry for the found object. A null result, meaning no match, is
             // passed back as null.
-            return searcher.GetDirectoryEntry();
+            return result.GetDirectoryEntry();
         }
 
         /// <summary>
