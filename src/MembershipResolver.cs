@@ -313,7 +313,7 @@ namespace LightLDAP
                 return results.Value;
             }
 
-            string filter = StringExtensions.FormatWith("(&(objectCategory=group)({0}={1}))", ObjectAttribute.SAMAccountName, EscapeHelper.EscapeCharacters(roleName));
+            string filter = "(&(objectCategory=group)({0}={1}))".FormatWith(ObjectAttribute.SAMAccountName, EscapeHelper.EscapeCharacters(roleName));
 
             ISearchResult searchResult;
             using (var searcher = this.GetAdSearcher())
@@ -334,7 +334,7 @@ namespace LightLDAP
             // appears in their memberOf values. The primary group has to be matched through
             // primaryGroupID because it is not listed in memberOf. For example, a group whose
             // primaryGroupToken is 513 matches every user whose primaryGroupID is 513.
-            filter = StringExtensions.FormatWith("(&(objectCategory=person)({0}={1})(|(primaryGroupID={2})(memberOf={3})))", this.AttributeMapRoleName, EscapeHelper.EscapeCharacters(username), primaryToken, EscapeHelper.EscapeCharacters(dnParser.ToString()));
+            filter = "(&(objectCategory=person)({0}={1})(|(primaryGroupID={2})(memberOf={3})))".FormatWith(this.AttributeMapRoleName, EscapeHelper.EscapeCharacters(username), primaryToken, EscapeHelper.EscapeCharacters(dnParser.ToString()));
 
             ISearchResult userResult;
             using (var searcher = this.GetAdSearcher())
@@ -362,7 +362,7 @@ namespace LightLDAP
             // cycles end. Each level adds two searches per nested group, so deep nesting
             // multiplies directory queries. The recursive calls also read and use the cache,
             // through Source.IsInRole, before searching.
-            string finalFilter = StringExtensions.FormatWith("(&(objectCategory=group)(memberOf={0}))", EscapeHelper.EscapeCharacters(dnParser.ToString()));
+            string finalFilter = "(&(objectCategory=group)(memberOf={0}))".FormatWith(EscapeHelper.EscapeCharacters(dnParser.ToString()));
 
             ISearchResultCollection searchResultCollection = null;
             using (var searcher = this.GetAdSearcher())
@@ -451,7 +451,7 @@ namespace LightLDAP
         private IEnumerable<string> GetRoleMembers(string roleName, string userPattern, bool includeIndirectMembers, bool throwIfRoleNotExist)
         {
             var users = new List<string>();
-            string filter = StringExtensions.FormatWith("(&(objectCategory=group)({0}={1}))", ObjectAttribute.SAMAccountName, EscapeHelper.EscapeCharacters(roleName));
+            string filter = "(&(objectCategory=group)({0}={1}))".FormatWith(ObjectAttribute.SAMAccountName, EscapeHelper.EscapeCharacters(roleName));
 
             ISearchResult searchResult;
             using (var searcher = this.GetAdSearcher())
@@ -476,7 +476,7 @@ namespace LightLDAP
 
             // The user pattern is escaped with the second argument false, unlike the other calls.
             // This keeps "*" usable as a wildcard, so "*son" matches every name ending in "son".
-            string finalFilter = StringExtensions.FormatWith("(&(objectCategory=person)({0}={1})(|(primaryGroupID={2})(memberOf={3})))", this.AttributeMapRoleName, EscapeHelper.EscapeCharacters(userPattern, false), primaryToken, EscapeHelper.EscapeCharacters(dnParser.ToString()));
+            string finalFilter = "(&(objectCategory=person)({0}={1})(|(primaryGroupID={2})(memberOf={3})))".FormatWith(this.AttributeMapRoleName, EscapeHelper.EscapeCharacters(userPattern, false), primaryToken, EscapeHelper.EscapeCharacters(dnParser.ToString()));
 
             ISearchResultCollection searchResultCollection = null;
             using (var searcher = this.GetAdSearcher())
@@ -499,7 +499,7 @@ namespace LightLDAP
                 {
                     ConditionLog.Debug(SR.GetString(SR.GET_ROLE_MEMBERS_SEARCH));
 
-                    string groupFilter = StringExtensions.FormatWith("(&(objectCategory=group)(memberOf={0}))", EscapeHelper.EscapeCharacters(dnParser.ToString()));
+                    string groupFilter = "(&(objectCategory=group)(memberOf={0}))".FormatWith(EscapeHelper.EscapeCharacters(dnParser.ToString()));
 
                     ISearchResultCollection resultCollection = null;
                     using (var searcher = this.GetAdSearcher())
@@ -554,7 +554,7 @@ namespace LightLDAP
 
             foreach (string roleName in roleNames)
             {
-                string filter = StringExtensions.FormatWith("(&(objectCategory=group)({0}={1}))", ObjectAttribute.SAMAccountName, EscapeHelper.EscapeCharacters(roleName));
+                string filter = "(&(objectCategory=group)({0}={1}))".FormatWith(ObjectAttribute.SAMAccountName, EscapeHelper.EscapeCharacters(roleName));
 
                 ISearchResult searchResult;
                 using (var searcher = this.GetAdSearcher())
@@ -604,7 +604,7 @@ namespace LightLDAP
         /// </returns>
         private IEnumerable<string> GetUserMembership(string username, string primaryGroupName, bool includeIndirectMembership)
         {
-            string filter = StringExtensions.FormatWith("(&(objectCategory=person)({0}={1}))", this.AttributeMapRoleName, EscapeHelper.EscapeCharacters(username));
+            string filter = "(&(objectCategory=person)({0}={1}))".FormatWith(this.AttributeMapRoleName, EscapeHelper.EscapeCharacters(username));
 
             var users = new List<string>();
 
@@ -666,7 +666,7 @@ namespace LightLDAP
         /// </returns>
         private string GetUserPrimaryGroup(string userName)
         {
-            string filter = StringExtensions.FormatWith("(&(objectCategory=person)({0}={1}))", this.AttributeMapRoleName, EscapeHelper.EscapeCharacters(userName));
+            string filter = "(&(objectCategory=person)({0}={1}))".FormatWith(this.AttributeMapRoleName, EscapeHelper.EscapeCharacters(userName));
 
             ISearchResult searchResult;
             using (var searcher = this.GetAdSearcher())
